@@ -234,6 +234,7 @@ public class ArrowComboManager : MonoBehaviour
 
         if(playerWon)
         {
+            GameStateManager.currentAnnoyanceLevel = annoyanceMeter.value;
             onGameComplete.Invoke();
         }
         else

@@ -50,6 +50,7 @@ public class Mosquito : MonoBehaviour {
         transform.position = targetPosition = Vector3.one * 1000f;
         curSpeed = 0;
         targetOffsetTimer = 0;
+        targetReachedResetTimer = 0;
     }
 
     public void Spawn(Vector3 startPos, Vector3 targetPos)
