@@ -49,6 +49,9 @@ public static class Scenes
         return all[name]();
     }
 
+    /// <summary>
+    /// A new object at that position, under the parent if one is given, with that component.
+    /// </summary>
     public static T Add<T>(string name, Vector3 position = default, Transform parent = null) where T : Component, new()
     {
         GameObject go = new GameObject(name);
@@ -78,9 +81,10 @@ public static class Scenes
     private static Scene KeyboardTutorial()
     {
         Scene scene = new Scene();
+        KeyboardTutorial tutorial = scene.Add<KeyboardTutorial>("KeyboardTutorial");
         Image[] keys = new[] { "Left", "Up", "Right", "Down" }.Select(key => Add<Image>(key)).ToArray();
-        Serializer.Set(scene.Add<KeyboardTutorial>("KeyboardTutorial"), tutorialColors);
-        Serializer.Set(scene.Get<KeyboardTutorial>(), "keys", keys, "onTutorialComplete", scene.done);
+        Serializer.Set(tutorial, tutorialColors);
+        Serializer.Set(tutorial, "keys", keys, "onTutorialComplete", scene.done);
         scene.status = () => string.Join(" ", keys.Select(k => k.gameObject.name.ToLower() + " " + k.color));
         return scene;
     }
@@ -136,14 +140,15 @@ public static class Scenes
         Scene scene = new Scene();
 
         Mosquito prefab = Add<Mosquito>("Mosquito");
-        prefab.gameObject.layer = 2;
+        prefab.gameObject.layer = LayerMask.NameToLayer("Mosquito");
         prefab.gameObject.AddComponent<Collider>().size = Vector3.one * 0.1f;
         Engine.Asset(prefab.gameObject);
-        // Mosquitoes start on a line above the foot of the bed and land on the sleeper's face.
+        // Mosquitoes start on a line above the foot of the bed and land on the sleeper's face, all
+        // of which the hand's swat reaches when the mouse is at the centre of the screen.
         Collider spawnArea = Add<Collider>("SpawnArea", new Vector3(0, 3, 4));
         spawnArea.size = new Vector3(6, 0.2f, 0.2f);
         Collider sleeper = Add<Collider>("Sleeper", new Vector3(0, 0.6f, 2.3f));
-        sleeper.size = new Vector3(0.8f, 0.3f, 0.3f);
+        sleeper.size = new Vector3(0.6f, 0.3f, 0.3f);
         sleeper.isTrigger = true;
 
         HotelUI ui = scene.Add<HotelUI>("HotelUI");
@@ -173,9 +178,9 @@ public static class Scenes
         cam.transform.rotation = Quaternion.Euler(45, 0, 0);
         Collider bed = Add<Collider>("Bed", new Vector3(0, -0.1f, 1));
         bed.size = new Vector3(6, 0.2f, 8);
-        bed.gameObject.layer = 3;
+        bed.gameObject.layer = LayerMask.NameToLayer("Surface");
         Hand hand = Serializer.Set(scene.Add<Hand>("Hand"), "shoulder", Add<Transform>("Shoulder", new Vector3(0, 1, 0)),
-            "maxDistanceFromShoulder", 2f, "cam", cam, "mask", new LayerMask { value = 1 << 3 }, "mosquitoMask", new LayerMask { value = 1 << 2 });
+            "maxDistanceFromShoulder", 2f, "cam", cam, "mask", new LayerMask { value = 1 << bed.gameObject.layer }, "mosquitoMask", new LayerMask { value = 1 << prefab.gameObject.layer });
 
         scene.status = () => $"level {Serializer.Get<float>(spawner, "levelTime"):F2} timeScale {Time.timeScale:F2} relief {relief.value:F2} annoyance {annoyance.value:F2} mood {mood.sprite.name}"
             + $" flying {100 - Serializer.Get<Queue<Mosquito>>(spawner, "mosquitoPool").Count} hand {hand.transform.position} {Sounds()}"

@@ -325,7 +325,6 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message);
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute { }
 
     public class HeaderAttribute : Attribute
