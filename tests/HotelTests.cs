@@ -73,6 +73,7 @@ public class HotelTests
         Mosquito mosquito = all.Except(pool).Single();
         for (int frame = 0; frame < 1200 && Serializer.Get<float>(mosquito, "targetReachedResetTimer") <= 0; frame++)
             Play.Seconds(1 / 60f);
+        Assert.True(Serializer.Get<float>(mosquito, "targetReachedResetTimer") > 0);
 
         Input.Click();
         Play.Seconds(2);

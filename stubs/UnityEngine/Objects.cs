@@ -221,10 +221,14 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    if ((a.isTrigger || b.isTrigger) && a.bounds.Intersects(b.bounds) && now.Add((a, b)) && !touching.Contains((a, b)))
+                    if ((a.isTrigger || b.isTrigger) && a.bounds.Intersects(b.bounds))
                     {
-                        SendAll(a.gameObject, "OnTriggerEnter", b);
-                        SendAll(b.gameObject, "OnTriggerEnter", a);
+                        now.Add((a, b));
+                        if (!touching.Contains((a, b)))
+                        {
+                            SendAll(a.gameObject, "OnTriggerEnter", b);
+                            SendAll(b.gameObject, "OnTriggerEnter", a);
+                        }
                     }
                 }
             touching = now;
