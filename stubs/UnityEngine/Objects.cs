@@ -188,6 +188,10 @@ namespace UnityEngine
                 Asset(child.gameObject);
         }
 
+        /// <summary>
+        /// One frame: the behaviours' Awake, Start and Update, the coroutines that are due, the
+        /// triggers entered, then the frame's input is cleared.
+        /// </summary>
         public static void Frame(float seconds)
         {
             frame++;
