@@ -46,14 +46,15 @@ public class HotelTests
     public void HandFollowsTheMouseOverTheBedAtItsReachFromTheShoulder()
     {
         // From the shoulder at (0, 1, 0), the centre pixel's ray meets the bed at (0, 0, 2).
+        Vector3 reach = new Vector3(0, 1 - 2 / Mathf.Sqrt(5), 4 / Mathf.Sqrt(5));
         Input.mousePosition = new Vector3(400, 300, 0);
         Play.Seconds(1 / 60f);
-        AssertNear(new Vector3(0, 1 - 2 / Mathf.Sqrt(5), 4 / Mathf.Sqrt(5)), hand.position);
+        AssertNear(reach, hand.position);
 
         // Off the bed the hand stays.
         Input.mousePosition = new Vector3(400, 600, 0);
         Play.Seconds(1 / 60f);
-        AssertNear(new Vector3(0, 1 - 2 / Mathf.Sqrt(5), 4 / Mathf.Sqrt(5)), hand.position);
+        AssertNear(reach, hand.position);
 
         // The bottom pixel meets the bed behind the shoulder's z + 1, so the hand aims at z = 1.
         Input.mousePosition = new Vector3(400, 0, 0);
