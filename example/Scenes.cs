@@ -181,6 +181,8 @@ public static class Scenes
         bed.gameObject.layer = LayerMask.NameToLayer("Surface");
         Hand hand = Serializer.Set(scene.Add<Hand>("Hand"), "shoulder", Add<Transform>("Shoulder", new Vector3(0, 1, 0)),
             "maxDistanceFromShoulder", 2f, "cam", cam, "mask", new LayerMask { value = 1 << bed.gameObject.layer }, "mosquitoMask", new LayerMask { value = 1 << prefab.gameObject.layer });
+        hand.gameObject.layer = LayerMask.NameToLayer("Hand");
+        hand.gameObject.AddComponent<Collider>().isTrigger = true;
 
         scene.status = () => $"level {Serializer.Get<float>(spawner, "levelTime"):F2} timeScale {Time.timeScale:F2} relief {relief.value:F2} annoyance {annoyance.value:F2} mood {mood.sprite.name}"
             + $" flying {100 - Serializer.Get<Queue<Mosquito>>(spawner, "mosquitoPool").Count} hand {hand.transform.position} {Sounds()}"

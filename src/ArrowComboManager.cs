@@ -124,12 +124,12 @@ public class ArrowComboManager : MonoBehaviour
         // parent.
         dummyArrow.SetActive(false);
 
-        defaultPlayerIKRotation = playerIK.transform.rotation;
+        defaultPlayerIKRotation = playerIK.localRotation;
     }
 
     void Update()
     {
-        if (currArrowIndex < arrows.Count)
+        if (currArrowIndex < currNumOfArrows)
         {
             // The player leans toward the current arrow's direction; an unknown direction falls
             // back to the starting rotation.
@@ -157,8 +157,8 @@ public class ArrowComboManager : MonoBehaviour
             StartCoroutine(
                 FadeInFadeOutArrows(() =>
                 {
-                    // Bonus only if the finished combo had no wrong presses.
-                    if(currWrongInputs == 0)
+                    // Bonus only if the combo was answered in full with no wrong presses.
+                    if(currWrongInputs == 0 && currArrowIndex == currNumOfArrows)
                     {
                         annoyanceMeter.value -= rightInputAnnoyanceBonus;
                     }

@@ -45,7 +45,7 @@ public class KeyboardTutorial : MonoBehaviour
                 break;
         }
 
-        if (Input.GetKeyDown(currentKey))
+        if (tutorialState != 4 && Input.GetKeyDown(currentKey))
         {
             NextState();
         }

@@ -101,6 +101,10 @@ public class Mosquito : MonoBehaviour {
 
     private void OnTriggerEnter(Collider other)
     {
-        targetReachedResetTimer = resetTime;
+        // The hand and other mosquitoes are not a landing.
+        if (other.gameObject.layer != handLayer && other.gameObject.layer != gameObject.layer)
+        {
+            targetReachedResetTimer = resetTime;
+        }
     }
 }

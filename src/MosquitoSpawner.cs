@@ -92,7 +92,6 @@ public class MosquitoSpawner : MonoBehaviour {
         }
         else if(levelTime > maxLevelTime + levelEndDelay)
         {
-            // Called every frame once past the delay, so the complete event fires repeatedly.
             LevelWon();
         }
 	}
@@ -131,6 +130,8 @@ public class MosquitoSpawner : MonoBehaviour {
     {
         // Restores normal time so later scenes do not inherit the sped-up scale.
         Time.timeScale = 1;
+        // Stops Update, so the complete event fires once.
+        enabled = false;
         onGameComplete.Invoke();
     }
 

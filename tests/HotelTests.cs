@@ -39,7 +39,8 @@ public class HotelTests
         Play.Seconds(0.2f);
         Assert.Equal(1, Time.timeScale);
         Assert.InRange(UI<Slider>("reliefSlider").value, 0, 0.001f);
-        Assert.True(completions > 0);
+        Play.Seconds(1);
+        Assert.Equal(1, completions);
     }
 
     [Fact]
@@ -80,6 +81,19 @@ public class HotelTests
         Play.Seconds(2);
         Assert.Equal(100, pool.Count);
         Assert.Single(pool, mosquito);
+        Assert.Equal(0, UI<Slider>("annoyanceSlider").value);
+    }
+
+    [Fact]
+    public void MosquitoTouchingTheHandDoesNotLand()
+    {
+        MosquitoSpawner spawner = Serializer.Set(scene.Get<MosquitoSpawner>(), "spawnDelay", 1000f);
+        Queue<Mosquito> pool = Serializer.Get<Queue<Mosquito>>(spawner, "mosquitoPool");
+        Input.mousePosition = new Vector3(400, 300, 0);
+        Play.Seconds(1 / 60f);
+        pool.Dequeue().Spawn(hand.position, hand.position);
+        Play.Seconds(2);
+        Assert.Equal(99, pool.Count);
         Assert.Equal(0, UI<Slider>("annoyanceSlider").value);
     }
 

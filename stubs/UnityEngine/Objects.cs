@@ -136,6 +136,7 @@ namespace UnityEngine
     public class MonoBehaviour : Component
     {
         internal bool awoken, started;
+        public bool enabled = true;
 
         public void StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(routine);
     }
@@ -213,7 +214,8 @@ namespace UnityEngine
                     Send(behaviour, "Start");
                 }
             foreach (MonoBehaviour behaviour in live)
-                Send(behaviour, "Update");
+                if (behaviour.enabled)
+                    Send(behaviour, "Update");
 
             foreach (Routine routine in routines.ToArray())
                 if (routine.frame < frame && Time.time >= routine.wake)
