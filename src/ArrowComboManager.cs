@@ -116,7 +116,7 @@ public class ArrowComboManager : MonoBehaviour
             go.transform.position = dummyArrow.transform.position;
             go.transform.localScale = dummyArrow.transform.localScale;
             go.name = "Arrow" + i;
-            arrows.Add(new InputArrow(GetRandomeDirection(), go.transform));
+            arrows.Add(new InputArrow(GetRandomDirection(), go.transform));
             arrows[i].arrowState = InputArrow.State.Disabled;
         }
 
@@ -247,7 +247,7 @@ public class ArrowComboManager : MonoBehaviour
     /// Picks uniformly among enabled directions, 0 up, 1 down, 2 left, 3 right; -1 when none is
     /// enabled.
     /// </summary>
-    private int GetRandomeDirection()
+    private int GetRandomDirection()
     {
         if (!upSupported && !downSupported && !leftSupported && !rightSupported)
             return -1;
@@ -382,7 +382,7 @@ public class ArrowComboManager : MonoBehaviour
                 arrows[i].arrowState = InputArrow.State.Inactive;
             }
 
-            arrows[i].UpdateDirection(GetRandomeDirection());
+            arrows[i].UpdateDirection(GetRandomDirection());
         }
 
         for (int i = numOfArrows; i < arrows.Count; i++)
