@@ -105,7 +105,7 @@ public class ArrowComboManager : MonoBehaviour
         gameState = GameState.UpdatePending;
         currentSequence = 0;
 
-        timeBar.transform.localScale = new Vector3(0, 1, 1);
+        timeBar.localScale = new Vector3(0, 1, 1);
 
         arrows = new List<InputArrow>(maxComboLength);
         for(int i = 0; i < maxComboLength; i++)
@@ -224,7 +224,7 @@ public class ArrowComboManager : MonoBehaviour
             // Fraction of time left, shrinking from 1 to 0; a wrong-key penalty can make it drop
             // below 0 before the combo changes.
             float factor = (nextUpdateTime - Time.time) / (nextUpdateTime - lastUpdateTime);
-            timeBar.transform.localScale = new Vector3(factor, 1, 1);
+            timeBar.localScale = new Vector3(factor, 1, 1);
         }
     }
 
@@ -357,7 +357,7 @@ public class ArrowComboManager : MonoBehaviour
         currNumOfArrows = numOfArrows;
 
         // Half the row width; e.g. 3 arrows at spacing 2 span -2, 0 and +2 around the template.
-        float baseOffset = ((float)numOfArrows - 1) * deltaDisBetweenArrows / 2;
+        float baseOffset = (numOfArrows - 1) * deltaDisBetweenArrows / 2;
 
         for (int i = 0; i < numOfArrows; i++)
         {
@@ -368,7 +368,7 @@ public class ArrowComboManager : MonoBehaviour
                 localPosition.x = Mathf.Lerp(
                     dummyArrow.transform.localPosition.x - baseOffset,
                     dummyArrow.transform.localPosition.x + baseOffset,
-                    (float)i / ((float)numOfArrows - 1)
+                    (float)i / (numOfArrows - 1)
                 );
             }
 

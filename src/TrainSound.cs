@@ -46,19 +46,19 @@ public class TrainSound : MonoBehaviour {
         // full cycle with the defaults lasts 0.35+0.1+0.2+0.1 = 0.75 s.
         yield return new WaitForSeconds(fourthDelay);
         source.volume = firstVolume;
-        source.PlayOneShot(this.source.clip);
+        source.PlayOneShot(source.clip);
 
         yield return new WaitForSeconds(firstDelay);
         source.volume = secondVolume;
-        source.PlayOneShot(this.source.clip);
+        source.PlayOneShot(source.clip);
 
         yield return new WaitForSeconds(secondDelay);
         source.volume = thirdVolume;
-        source.PlayOneShot(this.source.clip);
+        source.PlayOneShot(source.clip);
 
         yield return new WaitForSeconds(thirdDelay);
         source.volume = fourthVolume;
-        source.PlayOneShot(this.source.clip);
+        source.PlayOneShot(source.clip);
 
         // Restarts itself as a fresh coroutine rather than looping; every cycle adds one
         // short-lived coroutine.
