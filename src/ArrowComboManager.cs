@@ -167,12 +167,11 @@ public class ArrowComboManager : MonoBehaviour
                     // The difficulty curve gives arrows per sequence, rounded up and capped at the
                     // pool; a result of 0 makes GenerateCombo skip and keep the old combo.
                     int arrowCount = (int)Mathf.Clamp(Mathf.Ceil(difficultyCurve.Evaluate(currentSequence)), 0, arrows.Count);
-                    float difference = timeCurve.Evaluate(currentSequence);
 
                     GenerateCombo(arrowCount);
                     lastUpdateTime = Time.time;
                     // The time curve gives seconds allowed for this sequence.
-                    nextUpdateTime = Time.time + difference;
+                    nextUpdateTime = Time.time + timeCurve.Evaluate(currentSequence);
 
                     gameState = GameState.Updated;
                 },

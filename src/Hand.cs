@@ -43,8 +43,7 @@ public class Hand : MonoBehaviour {
 
     // Update is called once per frame
     void Update () {
-        Vector3 mPos = Input.mousePosition;
-        Ray r = cam.ScreenPointToRay(mPos);
+        Ray r = cam.ScreenPointToRay(Input.mousePosition);
         
         if(Physics.Raycast(r, out hitInfo, 30f, maskVal))
         {

@@ -78,8 +78,7 @@ public class MosquitoSpawner : MonoBehaviour {
         {
             // Difficulty ramps over difficultyTime seconds, then holds; with default curve output
             // 1 time runs twice as fast, which also speeds spawning and flight.
-            float timeScale = difficultyCurve.Evaluate(Mathf.Clamp01(levelTime / difficultyTime)) * maxDifficultyAddition;
-            Time.timeScale = timeScale + 1;
+            Time.timeScale = difficultyCurve.Evaluate(Mathf.Clamp01(levelTime / difficultyTime)) * maxDifficultyAddition + 1;
 
             spawnTimer += Time.deltaTime;
             if(spawnTimer >= spawnDelay)
