@@ -431,7 +431,6 @@ public class ArrowComboManager : MonoBehaviour
             {
                 state = value;
                 
-                // Make SetTrigger calls here to animate between states
                 switch (state)
                 {
                     case State.Disabled:
